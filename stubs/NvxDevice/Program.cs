@@ -18,6 +18,7 @@ var certificate = new CertificateRequest("CN=127.0.0.1", RSA.Create(2048), HashA
     .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
 var builder = WebApplication.CreateSlimBuilder();
 builder.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, port, l => l.UseHttps(certificate)));
+builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
 var app = builder.Build();
 
 bool HasSession(HttpContext ctx) => ctx.Request.Cookies.TryGetValue("session", out var id) && sessions.ContainsKey(id);
